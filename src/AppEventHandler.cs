@@ -716,6 +716,7 @@ public class AppEventHandler : MonoBehaviour
     public void OnGameCenterAuth(bool resultIsSucceeded) 
     {
         GameData.SavePlayerConnected(true);
+        if (!achievementsLoaded) { InitAchievements(); }
 
         //If the user will like to see the leaderboards, we show the leaderboard, if not we will just authenticate him
         if (GameData.LoadShowingLeaderboard()) {
