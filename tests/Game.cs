@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using AlleTro;
 using Purchases;
 using UnityEngine;
 using Xunit;
@@ -37,12 +38,12 @@ public static class Game
 		return Log.ToString().Split(text).Length - 1;
 	}
 
-	/// <summary>Tutorial done; with offersBought, every one-time pack bought, so no carousel shows.</summary>
+	/// <summary>Tutorial done; with offersBought, the store holds every one-time pack as bought, so no carousel shows.</summary>
 	public static void Played(bool offersBought) {
 		GameData.SaveTutorial(false);
 		foreach (Pack p in PurchasesManager.Instance.Packs) {
 			if (offersBought && p.GameDataId != null) {
-				GameData.SavePackUnlocked(p.GameDataId, true);
+				Bridge.Purchased.Add(p.Id);
 			}
 		}
 	}
