@@ -32,13 +32,13 @@ namespace AlleTro
 		/// <summary>Best score per leaderboard, and each achievement with whether it is obtained.</summary>
 		public static Dictionary<string, int> Scores = new Dictionary<string, int>();
 		public static Dictionary<string, bool> Achievements = new Dictionary<string, bool>();
-		/// <summary>Registered products, and those the store holds as bought (set only by a test).</summary>
-		public static HashSet<string> Products = new HashSet<string>();
+		/// <summary>Products the store holds as bought (set only by a test); it answers for registered products alone.</summary>
 		public static HashSet<string> Purchased = new HashSet<string>();
 		/// <summary>Scheduled local notifications (seconds, text) and the icon badge.</summary>
 		public static List<KeyValuePair<int, string>> Notifications = new List<KeyValuePair<int, string>>();
 		public static int Badge;
 
+		private static HashSet<string> products = new HashSet<string>();
 		private static HashSet<string> listeners = new HashSet<string>();
 		private static Queue<KeyValuePair<string, Action>> answers = new Queue<KeyValuePair<string, Action>>();
 		private static GameObject listenerObject;
@@ -71,6 +71,7 @@ namespace AlleTro
 		public static void initGameCenterManager() {
 			Answer("GAME_CENTER_PLAYER_AUTHENTICATED", () => {
 				IsPlayerConnected = true;
+				Debug.Log("Game Center: player signed in");
 				if (OnGameCenterAuth != null) OnGameCenterAuth(true);
 			});
 		}
@@ -110,7 +111,7 @@ namespace AlleTro
 		}
 
 		// --- Billing
-		public static void addProduct(string productId) { Products.Add(productId); }
+		public static void addProduct(string productId) { products.Add(productId); }
 		public static void SubscribeInAppPurchases() { Debug.Log("Billing: subscribed"); }
 
 		public static void loadStore() {
@@ -122,7 +123,7 @@ namespace AlleTro
 		}
 
 		public static bool IsProductPurchased(string productId) {
-			return Products.Contains(productId) && Purchased.Contains(productId);
+			return products.Contains(productId) && Purchased.Contains(productId);
 		}
 
 		public static void Consume(string productId) {

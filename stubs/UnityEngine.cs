@@ -25,12 +25,7 @@ namespace UnityEngine
 		}
 
 		public static void Destroy(Object obj) {
-			Component component = obj as Component;
-			if (component != null) {
-				component.gameObject.components.Remove(component);
-			} else {
-				PlayerLoop.objects.Remove((GameObject)obj);
-			}
+			PlayerLoop.objects.Remove((GameObject)obj);
 		}
 	}
 
@@ -103,9 +98,6 @@ namespace UnityEngine
 		public Transform parent {
 			get { return parentTransform; }
 			set {
-				if (parentTransform != null) {
-					parentTransform.children.Remove(this);
-				}
 				parentTransform = value;
 				value.children.Add(this);
 			}
@@ -221,7 +213,6 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { Prefs[key] = value; }
 		public static void SetString(string key, string value) { Prefs[key] = value; }
-		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 		public static void DeleteAll() { Prefs.Clear(); }
 
 		public static void Save() {
