@@ -40,16 +40,17 @@ namespace AlleTro
 
 		private static HashSet<string> products = new HashSet<string>();
 		private static HashSet<string> listeners = new HashSet<string>();
-		private static Queue<KeyValuePair<string, Action>> answers = new Queue<KeyValuePair<string, Action>>();
+		private static Queue<Tuple<float, string, Action>> answers = new Queue<Tuple<float, string, Action>>();
 		private static GameObject listenerObject;
 
 		private class BridgeListener : MonoBehaviour
 		{
 			private void Update() {
-				for (int i = answers.Count; i > 0; i--) {
-					KeyValuePair<string, Action> answer = answers.Dequeue();
-					if (listeners.Contains(answer.Key)) {
-						answer.Value();
+				// --- Only what was asked before this frame
+				while (answers.Count > 0 && answers.Peek().Item1 < Time.time) {
+					Tuple<float, string, Action> answer = answers.Dequeue();
+					if (listeners.Contains(answer.Item2)) {
+						answer.Item3();
 					}
 				}
 			}
@@ -61,7 +62,7 @@ namespace AlleTro
 				listenerObject = new GameObject("BridgeListener");
 				listenerObject.AddComponent<BridgeListener>();
 			}
-			answers.Enqueue(new KeyValuePair<string, Action>(eventName, answer));
+			answers.Enqueue(Tuple.Create(Time.time, eventName, answer));
 		}
 
 		public static void addEventListener(string eventName) { listeners.Add(eventName); }
