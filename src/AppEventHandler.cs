@@ -314,23 +314,23 @@ public class AppEventHandler : MonoBehaviour
             cam.enabled = false;
         }
         if (carouselView != null) {
-            cam.enabled = false;
+            if (cam != null) { cam.enabled = false; }
             carouselView.ShowIfMustShowOnStart(
                 //Acción que se ejecuta cuando se ha mostrado la shoppromotion onstart
                 (bool shown) => {
                     //Habilitamos la cámara principal
-                    cam.enabled = true;
+                    if (cam != null) { cam.enabled = true; }
                     if (!shown) {
                         //Mostramos el banner de ADmob
                         AdMobCallRevolution.showBanner();
-                        cam.enabled = false;
+                        if (cam != null) { cam.enabled = false; }
                         //Cragamos un anuncio de admob premium
                         admobAds.requestAdmobAd();
                     }
                 },
                 //Acción que ejecuta en el onclose dleright de la caja
                 ()=> {
-                    cam.enabled = false;
+                    if (cam != null) { cam.enabled = false; }
                     //Conectamos con game center (login)
                     Bridge.initGameCenterManager();
                     //Cargamos el anuncio de admob premium
@@ -709,13 +709,14 @@ public class AppEventHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Method called when the user was authenticated into Game Centre. It saves the player as connected,
-    /// shows the leaderboard if requested, loads the player score and unlocks the reached achievements.
+    /// Method called when the authentication into Game Centre ends. It saves whether the player is connected and,
+    /// when he is, shows the leaderboard if requested, loads the player score and unlocks the reached achievements.
     /// </summary>
     /// <param name="resultIsSucceeded">Determines if the authentication was successful.</param>
     public void OnGameCenterAuth(bool resultIsSucceeded) 
     {
-        GameData.SavePlayerConnected(true);
+        GameData.SavePlayerConnected(resultIsSucceeded);
+        if (!resultIsSucceeded) { return; }
         if (!achievementsLoaded) { InitAchievements(); }
 
         //If the user will like to see the leaderboards, we show the leaderboard, if not we will just authenticate him
@@ -861,7 +862,7 @@ public class AppEventHandler : MonoBehaviour
                 }
             }
 
-            if (GUIController.Instance != null) {
+            if (p.Id == packId && GUIController.Instance != null) {
                 GUIController.Instance.ShowBanner();
             }
         }
@@ -1171,6 +1172,7 @@ public class AppEventHandler : MonoBehaviour
         }
 
         // Connect to Game Center if the player was connected or attempts remain.
+        playerConnectionAttemps = GameData.LoadPlayerConnectionAttemps();
         if (GameData.LoadPlayerConnected() || playerConnectionAttemps<maxConnectionAttemps) {
             playerConnectionAttemps++;
             GameData.SavePlayerConnectionAttemps(playerConnectionAttemps);

@@ -57,7 +57,7 @@ public class AdsTests
 	public void PremiumAdShowsOnceTheMenuIsReadyAndSignsInWhenClosed() {
 		Game.Start(() => {
 			Game.Played(true);
-			GameData.SavePlayerConnectionAttemps(3);
+			GameData.SavePlayerConnectionAttemps(2);
 		});
 		Game.Play(2f);
 		Assert.Equal(0, Game.Count("AdMob: premium ad shown"));
@@ -65,7 +65,7 @@ public class AdsTests
 		Assert.Equal(1, Game.Count("AdMob: premium ad shown"));
 		Assert.Equal(1, Game.Count("AdMob: banner shown"));
 		Assert.False(AudioListener.pause);
-		Assert.True(GameData.LoadPlayerConnected());
+		Assert.Equal(2, Game.Count("Game Center: player signed in"));
 	}
 
 	[Fact]
