@@ -1381,7 +1381,7 @@ public class AppEventHandler : MonoBehaviour
         else if (state.Equals("failed"))
         {
             NotifyAdShown();
-            Dialog d = Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_27"),
+            Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_27"),
                                     Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_28"));
             
         }
