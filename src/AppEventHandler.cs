@@ -230,7 +230,7 @@ public class AppEventHandler : MonoBehaviour
         // --- Translate
         var languageFile = TranslationsManager.Instance;
        
-        NotificationsText = new string[7];
+        NotificationsText = new string[NotificationsTime.Length];
         NotificationsText[0] = languageFile.GetTranslationWithFullId("NOTIFICACIONES/NOTIFICACION_01");
         NotificationsText[1]= languageFile.GetTranslationWithFullId("NOTIFICACIONES/NOTIFICACION_02");
         NotificationsText[2] = languageFile.GetTranslationWithFullId("NOTIFICACIONES/NOTIFICACION_03");
