@@ -251,7 +251,7 @@ public class AppEventHandler : MonoBehaviour
             OneAudienceUnity oneAudienceUnity = GetComponent<OneAudienceUnity>();
             oneAudienceUnity.init("YOUR_ONEAUDIENCE_API_KEY");
 
-            // — -- AdMob
+            // --- AdMob
             AdMobAd.Instance.initInterstitial();
             AdMobAd.Instance.initRewarded();
             AdMobAd.Instance.interstitial.RequestAd();
